@@ -8,8 +8,6 @@ using System.Threading;
 using UnityEngine.Networking;
 using UnityEngine.Video;
 using UnityEngine.EventSystems;
-using static UnityEngine.RawImage;
-using FenviRen;
 
 public class DeviceDrone
 {

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// One map frame.
+public class MapPanelScript : MonoBehaviour
+{
+}
