@@ -139,6 +139,7 @@ public class DeviceDrone
 				aResponse = true;
 				string aText = mThreadLocalResponseText;
 				int aValue = mThreadLocalResponseValue;
+				mApp.setStatus(aText, aValue, 2.0f);
 			}
 		}
 		if (aToast == true)

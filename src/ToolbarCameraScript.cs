@@ -66,11 +66,10 @@ public class ToolbarCameraScript : MonoBehaviour
         UnityWebRequest www = UnityWebRequestTexture.GetTexture(Data.mApp.mOptions.pref_network_imagestreamURL);
         yield return www.SendWebRequest();
 
-        // Only connection errors add to the backoff. Other failure results fall into the success
-        // branch and go on to read the texture.
-        if (www.result == UnityWebRequest.Result.ConnectionError) {
+        // Every failed request adds to the backoff.
+        if (www.result != UnityWebRequest.Result.Success) {
             Debug.Log("ToolbarCameraScript.GetImage Error: " + www.error);
-            // Each connection error adds one second to the delay, capped at 10 seconds, and any
+            // Each failed request adds one second to the delay, capped at 10 seconds, and any
             // good frame resets it to zero.
             delay_sec += 1;
             if (delay_sec > 10)
@@ -98,10 +97,7 @@ public class ToolbarCameraScript : MonoBehaviour
 
                 rawimage.texture = ((DownloadHandlerTexture)www.downloadHandler).texture;
                 Debug.Log(String.Format("ToolbarCameraScript.GetImage Got Image {0}x{1}", rawimage.texture.width, rawimage.texture.height));
-
-                // The next request starts before this coroutine's optional wait, so a good frame
-                // is followed by the next fetch at once.
-                tryGetAnotherImage();
+                Data.mApp.mSensorMaster.onVideoChanged(MyUtils.timestamp);
             }
             else {
                 // A response can arrive after Stop has been pressed, so it is dropped and the
@@ -111,10 +107,12 @@ public class ToolbarCameraScript : MonoBehaviour
             }
         }
 
-        // This wait comes after all the work in the coroutine, and nothing is queued behind it.
+        // The next request starts after the backoff wait; a good frame leaves no delay, so it
+        // is followed by the next fetch at once.
         if (delay_sec > 0.01) {
             yield return new WaitForSeconds(delay_sec);
         }
+        tryGetAnotherImage();
     }
 
     private void ButtonStartStop_OnClick()
