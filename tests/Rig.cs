@@ -73,6 +73,13 @@ public class Rig : IDisposable
 		return mDrone.Receive(ref lFrom);
 	}
 
+	// The next command's code and its first int parameter.
+	public int[] SentIndex()
+	{
+		byte[] lSent = Sent();
+		return new[] { Code(lSent), Int(lSent, 0) };
+	}
+
 	public void NothingSent()
 	{
 		Thread.Sleep(100);
