@@ -33,7 +33,7 @@ namespace UnityEngine
 					AddComponent(lType);
 		}
 
-		public Component AddComponent(Type aType)
+		Component AddComponent(Type aType)
 		{
 			Component lComponent = (Component)Activator.CreateInstance(aType);
 			lComponent.gameObject = this;
@@ -41,8 +41,6 @@ namespace UnityEngine
 			mComponents.Add(lComponent);
 			return lComponent;
 		}
-
-		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
 		public T GetComponent<T>() { return GetComponents<T>().FirstOrDefault(); }
 
@@ -172,12 +170,6 @@ namespace UnityEngine
 
 		public Transform parent { get; private set; }
 		public Vector3 localPosition { get; set; }
-
-		public Quaternion localRotation
-		{
-			get { return mLocalRotation; }
-			set { mLocalRotation = value; }
-		}
 
 		public Vector3 position
 		{

@@ -32,8 +32,6 @@ namespace UnityEngine
 		public static implicit operator Vector2(Vector3 aV) { return new Vector2(aV.x, aV.y); }
 
 		public static float Distance(Vector2 aA, Vector2 aB) { return Vector3.Distance(aA, aB); }
-
-		public override string ToString() { return string.Format("({0:F2}, {1:F2})", x, y); }
 	}
 
 	public struct Vector3
