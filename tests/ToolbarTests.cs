@@ -17,7 +17,7 @@ public class ToolbarTests
 			Rig.Frames("click ButtonStartStop");
 			Assert.Equal("Stop Video", lLabel.text);
 			RawImage lImage = Rig.Find<RawImage>("RawImageVideo");
-			Rig.Until(() => false, 0.5f);
+			Rig.Frames("wait 0.5");
 			lRig.ServeSnapshots(1);
 			Assert.True(Rig.Until(() => lImage.texture != null, 6));
 			Assert.Equal(new[] { 320, 240 }, new[] { lImage.texture.width, lImage.texture.height });
