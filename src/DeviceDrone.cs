@@ -88,7 +88,8 @@ public class DeviceDrone
 		mIsStarted = false;
 		if (mThread != null)
 			mThread.Abort();
-		mReceivingClient.Close();
+		if (mReceivingClient != null)
+			mReceivingClient.Close();
 	}
 
 	public void Check()
@@ -294,11 +295,13 @@ public class DeviceDrone
 		BitConverter.GetBytes(0).CopyTo(data, 80);
 		BitConverter.GetBytes(0).CopyTo(data, 84);
 
-		UdpClient client = new UdpClient();
-		client.EnableBroadcast = true;
-		IPEndPoint ip = new IPEndPoint(IPAddress.Parse(mApp.mOptions.pref_network_broadcastIP), mApp.mOptions.pref_network_broadcastPort); // endpoint where server is listening
-		client.Send(data, data.Length, ip);
-		client.Close();
+		using (UdpClient client = new UdpClient())
+		{
+			client.EnableBroadcast = true;
+			IPEndPoint ip = new IPEndPoint(IPAddress.Parse(mApp.mOptions.pref_network_broadcastIP), mApp.mOptions.pref_network_broadcastPort); // endpoint where server is listening
+			client.Send(data, data.Length, ip);
+			client.Close();
+		}
 	}
 
 	public void SendCommand(int aCommand, double aParam0, double aParam1, double aParam2, double aParam3, double aParam4, double aParam5, double aParam6, double aParam7)
@@ -327,10 +330,12 @@ public class DeviceDrone
 		BitConverter.GetBytes(aParam6).CopyTo(data, 72);
 		BitConverter.GetBytes(aParam7).CopyTo(data, 80);
 
-		UdpClient client = new UdpClient();
-		client.EnableBroadcast = true;
-		IPEndPoint ip = new IPEndPoint(IPAddress.Parse(mApp.mOptions.pref_network_broadcastIP), mApp.mOptions.pref_network_broadcastPort); // endpoint where server is listening
-		client.Send(data, data.Length, ip);
-		client.Close();
+		using (UdpClient client = new UdpClient())
+		{
+			client.EnableBroadcast = true;
+			IPEndPoint ip = new IPEndPoint(IPAddress.Parse(mApp.mOptions.pref_network_broadcastIP), mApp.mOptions.pref_network_broadcastPort); // endpoint where server is listening
+			client.Send(data, data.Length, ip);
+			client.Close();
+		}
 	}
 }

@@ -71,11 +71,11 @@ public class Page03_MapFrames : MonoBehaviour
     }
 
     /// <summary>
-    /// int.Parse throws on empty or non-numeric text typed into the field.
+    /// Empty or non-numeric text typed into the field counts as -1, which no frame has.
     /// </summary>
     int CurPanel()
     { 
-        return int.Parse(InputField_Panel.text);
+        return int.TryParse(InputField_Panel.text, out int lCurPanel) ? lCurPanel : -1;
     }
     /// <summary>
     /// Moves up by one only while the index is below Count-1 and writes it back to the field; at
@@ -83,7 +83,7 @@ public class Page03_MapFrames : MonoBehaviour
     /// </summary>
     int CurPanel_pp()
     {
-        int lCurPanel = int.Parse(InputField_Panel.text);
+        int lCurPanel = CurPanel();
         if (lCurPanel<Data.mApp.mMap.mPanels.Count-1)
         {
             lCurPanel = lCurPanel + 1;
@@ -99,7 +99,7 @@ public class Page03_MapFrames : MonoBehaviour
     /// </summary>
     int CurPanel_mm()
     {
-        int lCurPanel = int.Parse(InputField_Panel.text);
+        int lCurPanel = CurPanel();
         if (lCurPanel>0)
         {
             lCurPanel = lCurPanel -1 ;
@@ -185,9 +185,12 @@ public class Page03_MapFrames : MonoBehaviour
 
         int lCurPanel = CurPanel();
 
-        // The command is sent even when the index is out of range; refreshing the buttons here
-        // does not block it.
+        // An index typed out of range since the last refresh is not sent.
         ArrangeEnabled();
+        if (lCurPanel < 0 || lCurPanel >= Data.mApp.mMap.mPanels.Count)
+        {
+            return;
+        }
 
         Data.mApp.mDeviceDrone.SendCommand(1510, lCurPanel, 0, 0);
         Data.mApp.setStatus("Command sent", -10, 2f);
@@ -202,6 +205,10 @@ public class Page03_MapFrames : MonoBehaviour
         int lCurPanel = CurPanel_mm();
 
         ArrangeEnabled();
+        if (lCurPanel < 0 || lCurPanel >= Data.mApp.mMap.mPanels.Count)
+        {
+            return;
+        }
 
 
         Data.mApp.mDeviceDrone.SendCommand(1510, lCurPanel, 0, 0);
@@ -217,6 +224,10 @@ public class Page03_MapFrames : MonoBehaviour
         int lCurPanel = CurPanel_pp();
 
         ArrangeEnabled();
+        if (lCurPanel < 0 || lCurPanel >= Data.mApp.mMap.mPanels.Count)
+        {
+            return;
+        }
 
 
         Data.mApp.mDeviceDrone.SendCommand(1510, lCurPanel, 0, 0);

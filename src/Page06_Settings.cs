@@ -44,18 +44,22 @@ public class Page06_Settings : MonoBehaviour
     }
 
     /// <summary>
-    /// int.Parse throws on an empty or non-numeric port, and then the preference is not updated.
+    /// An empty or non-numeric port is not saved, and the field shows the stored port again.
     /// </summary>
     private void Inputfield_BroadcastPort_OnEndEdit(string aText)
     {
-        int lBroadcastPort = int.Parse(Inputfield_BroadcastPort.text);
-        Data.mApp.mOptions.update_pref_network_broadcastPort(lBroadcastPort);
+        if (int.TryParse(Inputfield_BroadcastPort.text, out int lBroadcastPort))
+            Data.mApp.mOptions.update_pref_network_broadcastPort(lBroadcastPort);
+        else
+            Inputfield_BroadcastPort.text = Data.mApp.mOptions.pref_network_broadcastPort.ToString();
     }
 
     private void Inputfield_ReceivePort_OnEndEdit(string aText)
     {
-        int lReceivePort = int.Parse(Inputfield_ReceivePort.text);
-        Data.mApp.mOptions.update_pref_network_receivePort(lReceivePort);
+        if (int.TryParse(Inputfield_ReceivePort.text, out int lReceivePort))
+            Data.mApp.mOptions.update_pref_network_receivePort(lReceivePort);
+        else
+            Inputfield_ReceivePort.text = Data.mApp.mOptions.pref_network_receivePort.ToString();
     }
 
     private void Inputfield_ImagestreamURL_OnEndEdit(string aText)

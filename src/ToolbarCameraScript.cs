@@ -16,6 +16,7 @@ public class ToolbarCameraScript : MonoBehaviour
     RawImage rawimage;
     float delay_sec = 0;
     bool mIsVideoStarted = false;
+    bool mIsFetching = false;
     Button ButtonStartStop;
     Text ButtonStartStop_Text;
     double timeLast, timedtav;
@@ -55,7 +56,8 @@ public class ToolbarCameraScript : MonoBehaviour
     private void tryGetAnotherImage()
     {
         // Every path that continues the chain passes through here, so clearing the flag ends the
-        // loop after the request already in flight.
+        // loop after the request already in flight, and mIsFetching tells whether a chain still runs.
+        mIsFetching = mIsVideoStarted;
         if (!mIsVideoStarted)
             return;
         StartCoroutine(GetImage());
@@ -95,6 +97,8 @@ public class ToolbarCameraScript : MonoBehaviour
 
                 delay_sec = 0;
 
+                if (rawimage.texture != null)
+                    Destroy(rawimage.texture);
                 rawimage.texture = ((DownloadHandlerTexture)www.downloadHandler).texture;
                 Debug.Log(String.Format("ToolbarCameraScript.GetImage Got Image {0}x{1}", rawimage.texture.width, rawimage.texture.height));
                 Data.mApp.mSensorMaster.onVideoChanged(MyUtils.timestamp);
@@ -126,10 +130,14 @@ public class ToolbarCameraScript : MonoBehaviour
             // Resets the frame count and the time base so the first interval is measured from the
             // click.
             timeLast = Time.time;
-            tryGetAnotherImage();
+            // A chain still running from before Stop goes on, so a second one is not started.
+            if (!mIsFetching)
+                tryGetAnotherImage();
         }
         else {
             Debug.Log("ToolbarCameraScript.ButtonStartStop_OnClick Stop");
+            if (rawimage.texture != null)
+                Destroy(rawimage.texture);
             rawimage.texture = null;
         }
     }

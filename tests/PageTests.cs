@@ -97,6 +97,8 @@ public class PageTests
 
 			Rig.Frames("type " + SPIN + " ", "click LE_Text_SpinEdit_Button_GotoPanel/Button");
 			lRig.NothingSent();
+			Rig.Frames("click " + SPIN + "/Button_plus");
+			Assert.Equal("0", lField.text);
 		}
 	}
 

@@ -1,3 +1,4 @@
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -22,9 +23,25 @@ public class ToolbarTests
 			Assert.True(Rig.Until(() => lImage.texture != null, 6));
 			Assert.Equal(new[] { 320, 240 }, new[] { lImage.texture.width, lImage.texture.height });
 			Assert.True(lRig.mRequests >= 2);
+			Texture lFirst = lImage.texture;
+			Assert.True(Rig.Until(() => lImage.texture != lFirst, 6));
+			Assert.True(lFirst == null, "the replaced snapshot is destroyed");
 
+			// stopped and started again while a request is in flight: one chain, one request a frame
+			Player.Command("click ButtonStartStop");
+			Player.Command("click ButtonStartStop");
+			int lBefore = lRig.mRequests;
+			for (int i = 0; i < 20; i++)
+			{
+				Thread.Sleep(50);
+				Player.Frame();
+			}
+			Assert.InRange(lRig.mRequests - lBefore, 1, 21);
+
+			Texture lLast = lImage.texture;
 			Rig.Frames("click ButtonStartStop");
 			Assert.Equal("Start Video", lLabel.text);
+			Assert.True(lLast == null, "the last snapshot is destroyed");
 			Assert.Null(lImage.texture);
 			Assert.False(lImage.gameObject.activeSelf);
 		}

@@ -77,7 +77,22 @@ namespace UnityEngine
 		}
 	}
 
-	public class Component
+	// As in Unity, a destroyed object compares equal to null.
+	public class Object
+	{
+		bool mDestroyed;
+
+		public static void Destroy(Object aObject) { aObject.mDestroyed = true; }
+
+		static Object Live(Object aObject) { return ReferenceEquals(aObject, null) || aObject.mDestroyed ? null : aObject; }
+
+		public static bool operator ==(Object aA, Object aB) { return ReferenceEquals(Live(aA), Live(aB)); }
+		public static bool operator !=(Object aA, Object aB) { return !(aA == aB); }
+		public override bool Equals(object aOther) { return base.Equals(aOther); }
+		public override int GetHashCode() { return base.GetHashCode(); }
+	}
+
+	public class Component : Object
 	{
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
@@ -265,7 +280,7 @@ namespace UnityEngine
 		public static void ForceUpdateCanvases() { }
 	}
 
-	public class Texture
+	public class Texture : Object
 	{
 		public int width { get; protected set; }
 		public int height { get; protected set; }
