@@ -185,9 +185,10 @@ public class Page03_MapFrames : MonoBehaviour
 
         int lCurPanel = CurPanel();
 
-        // An index typed out of range since the last refresh is not sent.
+        // An index typed out of range since the last refresh is not sent: ArrangeEnabled leaves
+        // the go-to button on only for an index in range, as for Prev and Next below.
         ArrangeEnabled();
-        if (lCurPanel < 0 || lCurPanel >= Data.mApp.mMap.mPanels.Count)
+        if (!Button_GotoPanel.interactable)
         {
             return;
         }
@@ -205,7 +206,7 @@ public class Page03_MapFrames : MonoBehaviour
         int lCurPanel = CurPanel_mm();
 
         ArrangeEnabled();
-        if (lCurPanel < 0 || lCurPanel >= Data.mApp.mMap.mPanels.Count)
+        if (!Button_GotoPanel.interactable)
         {
             return;
         }
@@ -224,7 +225,7 @@ public class Page03_MapFrames : MonoBehaviour
         int lCurPanel = CurPanel_pp();
 
         ArrangeEnabled();
-        if (lCurPanel < 0 || lCurPanel >= Data.mApp.mMap.mPanels.Count)
+        if (!Button_GotoPanel.interactable)
         {
             return;
         }
