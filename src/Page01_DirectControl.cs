@@ -135,7 +135,7 @@ public class Page01_DirectControl : MonoBehaviour
                 LastTime0L = lTime;
 
                 // Turn: only the seventh argument is set, positive for 0L and negative for 0R.
-                Data.mApp.mDeviceDrone.SendCommand(1210, 0, 0, 0, 0, 0, STEP_ROTATE, 0, 0);
+                Data.mApp.mDeviceDrone.SendCommand(DeviceDrone.PC_COMMAND_GOTOREL, 0, 0, 0, 0, 0, STEP_ROTATE, 0, 0);
                 Data.mApp.setStatus("Command sent", -10, 2f);
 
             }
@@ -153,7 +153,7 @@ public class Page01_DirectControl : MonoBehaviour
 
                 LastTime0R = lTime;
 
-                Data.mApp.mDeviceDrone.SendCommand(1210, 0, 0, 0, 0, 0, -STEP_ROTATE, 0, 0);
+                Data.mApp.mDeviceDrone.SendCommand(DeviceDrone.PC_COMMAND_GOTOREL, 0, 0, 0, 0, 0, -STEP_ROTATE, 0, 0);
                 Data.mApp.setStatus("Command sent", -10, 2f);
 
             }
@@ -172,7 +172,7 @@ public class Page01_DirectControl : MonoBehaviour
                 LastTime0U = lTime;
 
                 // Up and down set only the fourth argument, to +1 or -1.
-                Data.mApp.mDeviceDrone.SendCommand(1210, 0, 0, 1, 0, 0, 0, 0, 0);
+                Data.mApp.mDeviceDrone.SendCommand(DeviceDrone.PC_COMMAND_GOTOREL, 0, 0, STEP_UPDOWN, 0, 0, 0, 0, 0);
                 Data.mApp.setStatus("Command sent", -10, 2f);
 
             }
@@ -190,7 +190,7 @@ public class Page01_DirectControl : MonoBehaviour
 
                 LastTime0D = lTime;
 
-                Data.mApp.mDeviceDrone.SendCommand(1210, 0, 0, -1, 0, 0, 0, 0, 0);
+                Data.mApp.mDeviceDrone.SendCommand(DeviceDrone.PC_COMMAND_GOTOREL, 0, 0, -STEP_UPDOWN, 0, 0, 0, 0, 0);
                 Data.mApp.setStatus("Command sent", -10, 2f);
 
             }
@@ -209,7 +209,7 @@ public class Page01_DirectControl : MonoBehaviour
                 LastTime1L = lTime;
 
                 // The 1-buttons set the second argument (L/R) or the third (U/D) to -1 or +1.
-                Data.mApp.mDeviceDrone.SendCommand(1210, -1, 0, 0, 0, 0, 0, 0, 0);
+                Data.mApp.mDeviceDrone.SendCommand(DeviceDrone.PC_COMMAND_GOTOREL, -STEP_MOVE, 0, 0, 0, 0, 0, 0, 0);
                 Data.mApp.setStatus("Command sent", -10, 2f);
 
             }
@@ -227,7 +227,7 @@ public class Page01_DirectControl : MonoBehaviour
 
                 LastTime1R = lTime;
 
-                Data.mApp.mDeviceDrone.SendCommand(1210, 1, 0, 0, 0, 0, 0, 0, 0);
+                Data.mApp.mDeviceDrone.SendCommand(DeviceDrone.PC_COMMAND_GOTOREL, STEP_MOVE, 0, 0, 0, 0, 0, 0, 0);
                 Data.mApp.setStatus("Command sent", -10, 2f);
 
             }
@@ -245,7 +245,7 @@ public class Page01_DirectControl : MonoBehaviour
 
                 LastTime1U = lTime;
 
-                Data.mApp.mDeviceDrone.SendCommand(1210, 0, 1, 0, 0, 0, 0, 0, 0);
+                Data.mApp.mDeviceDrone.SendCommand(DeviceDrone.PC_COMMAND_GOTOREL, 0, STEP_MOVE, 0, 0, 0, 0, 0, 0);
                 Data.mApp.setStatus("Command sent", -10, 2f);
 
             }
@@ -263,7 +263,7 @@ public class Page01_DirectControl : MonoBehaviour
 
                 LastTime1D = lTime;
 
-                Data.mApp.mDeviceDrone.SendCommand(1210, 0, -1, 0, 0, 0, 0, 0, 0);
+                Data.mApp.mDeviceDrone.SendCommand(DeviceDrone.PC_COMMAND_GOTOREL, 0, -STEP_MOVE, 0, 0, 0, 0, 0, 0);
                 Data.mApp.setStatus("Command sent", -10, 2f);
 
             }
@@ -279,7 +279,7 @@ public class Page01_DirectControl : MonoBehaviour
 
                 Debug.Log(string.Format("{0}.Update UP", "Page01_DirectControl"));
 
-                Data.mApp.mDeviceDrone.SendCommand(1210, 0, 0, 0, 0, 0, 0, 0, 0);
+                Data.mApp.mDeviceDrone.SendCommand(DeviceDrone.PC_COMMAND_GOTOREL, 0, 0, 0, 0, 0, 0, 0, 0);
                 Data.mApp.setStatus("Command sent", -10, 2f);
 
             }
@@ -298,7 +298,7 @@ public class Page01_DirectControl : MonoBehaviour
 
         Debug.Log(string.Format("{0}.Button0C_OnClick", "Page01_DirectControl"));
 
-        Data.mApp.mDeviceDrone.SendCommand(1210, 0, 0, 0, 0, 0, 0, 0, 0);
+        Data.mApp.mDeviceDrone.SendCommand(DeviceDrone.PC_COMMAND_GOTOREL, 0, 0, 0, 0, 0, 0, 0, 0);
         Data.mApp.setStatus("Command sent", -10, 2f);
 
 

@@ -119,7 +119,7 @@ public class Page02_Presets : MonoBehaviour
         MapPresetScript lMapPresetScript = Data.mApp.mMap.mPresets[lCurPreset];
 
         // goto_preset
-        Data.mApp.mDeviceDrone.SendCommand(1220,
+        Data.mApp.mDeviceDrone.SendCommand(DeviceDrone.PC_COMMAND_GOTOABS,
                                         lMapPresetScript.transform.localPosition.x, lMapPresetScript.transform.localPosition.y, lMapPresetScript.transform.localPosition.z,
                                         0, 0, 0,
                                         0, 0

@@ -155,7 +155,7 @@ public class Page03_MapFrames : MonoBehaviour
         Debug.Log(string.Format("{0}.Button_MapCreate_OnClick", "Page03_MapFrames"));
 
         // Starts building the map; this overload takes three values after the command code.
-        Data.mApp.mDeviceDrone.SendCommand(1410, 0, 0, 0);
+        Data.mApp.mDeviceDrone.SendCommand(DeviceDrone.PC_COMMAND_MAP, 0, 0, 0);
         Data.mApp.setStatus("Command sent", -10, 2f);
 
     }
@@ -193,7 +193,7 @@ public class Page03_MapFrames : MonoBehaviour
             return;
         }
 
-        Data.mApp.mDeviceDrone.SendCommand(1510, lCurPanel, 0, 0);
+        Data.mApp.mDeviceDrone.SendCommand(DeviceDrone.PC_COMMAND_GOTOFRAME, lCurPanel, 0, 0);
         Data.mApp.setStatus("Command sent", -10, 2f);
 
     }
@@ -212,7 +212,7 @@ public class Page03_MapFrames : MonoBehaviour
         }
 
 
-        Data.mApp.mDeviceDrone.SendCommand(1510, lCurPanel, 0, 0);
+        Data.mApp.mDeviceDrone.SendCommand(DeviceDrone.PC_COMMAND_GOTOFRAME, lCurPanel, 0, 0);
         Data.mApp.setStatus("Command sent", -10, 2f);
 
     }
@@ -231,7 +231,7 @@ public class Page03_MapFrames : MonoBehaviour
         }
 
 
-        Data.mApp.mDeviceDrone.SendCommand(1510, lCurPanel, 0, 0);
+        Data.mApp.mDeviceDrone.SendCommand(DeviceDrone.PC_COMMAND_GOTOFRAME, lCurPanel, 0, 0);
         Data.mApp.setStatus("Command sent", -10, 2f);
 
     }
