@@ -70,7 +70,7 @@ public class Page04_Status : MonoBehaviour
         LastUpdate = lTime;
 
         // Data older than 20 s shows as "No data" in red.
-        if (mSensorMaster.mDataEnvDt_sec <= 20)
+        if (mSensorMaster.mDataEnvDt_sec <= SensorMaster.DATAMAXUPDATE_SEC)
         {
 
             Text_temperature.text = string.Format("{0}", mSensorMaster.mDataEnvTemp);

@@ -63,7 +63,7 @@ public class Page05_Connection : MonoBehaviour
 
         LastUpdate = lTime;
 
-        if (mSensorMaster.mVideoDt_sec<=20)
+        if (mSensorMaster.mVideoDt_sec<=SensorMaster.DATAMAXUPDATE_SEC)
         {
 
             // The interval is shown as a rate rounded to the nearest whole number; 0.04 s shows as
@@ -95,7 +95,7 @@ public class Page05_Connection : MonoBehaviour
 
         int lmsec = (int)(asec * 1000);
 
-        if (asec <= 20)
+        if (asec <= SensorMaster.DATAMAXUPDATE_SEC)
         {
 
             aTextmsec.text = string.Format("{0} ms", lmsec);
