@@ -96,7 +96,6 @@ public class DeviceDrone
 	{
 		bool aToast = false;
 		string aToastText = "";
-		bool aResponse = false;
 		lock (mThreadLock)
 		{
 			if (mThreadLocalEnvValid == true)
@@ -137,10 +136,7 @@ public class DeviceDrone
 			if (mThreadLocalResponseValid == true)
 			{
 				mThreadLocalResponseValid = false;
-				aResponse = true;
-				string aText = mThreadLocalResponseText;
-				int aValue = mThreadLocalResponseValue;
-				mApp.setStatus(aText, aValue, 2.0f);
+				mApp.setStatus(mThreadLocalResponseText, mThreadLocalResponseValue, 2.0f);
 			}
 		}
 		if (aToast == true)
@@ -168,11 +164,8 @@ public class DeviceDrone
 				lock (mThreadLock)
 				{
 					int n = 0;
-					int niters = 0;
 					while(n+ HYPERIONCOM_PACKETSIZE_MIN <= data.Length)
                     {
-						niters++;
-
 						if (data[n + 0] != 'H' || data[n + 1] != 'Y' || data[n + 2] != 'P' || data[n + 3] != 'E' || data[n + 4] != 'R' || data[n + 5] != 'I' || data[n + 6] != 'O' || data[n + 7] != 'N')
 						{
 							Debug.Log("DeviceDrone.WaitForData ERROR Header: " + data[n+0] + data[n + 1] + data[n + 2] + data[n + 3] + data[n + 4] + data[n + 5] + data[n + 6] + data[n + 7]);

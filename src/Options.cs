@@ -63,10 +63,10 @@ public class Options
 	public static double pref_load_double(string aKey, string aKeyOld,  double aDefault)
 	{
 		if (PlayerPrefs.HasKey(aKey) == true)
-			return (double)PlayerPrefs.GetFloat(aKey);
+			return PlayerPrefs.GetFloat(aKey);
 		double aValue = aDefault;
 		if (PlayerPrefs.HasKey(aKeyOld) == true)
-			aValue = (double)PlayerPrefs.GetFloat(aKeyOld);
+			aValue = PlayerPrefs.GetFloat(aKeyOld);
 		pref_save_double(aValue, aKey);
 		return aValue;
 	}

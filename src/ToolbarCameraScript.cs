@@ -37,8 +37,6 @@ public class ToolbarCameraScript : MonoBehaviour
         rawimage = GameObject.Find("RawImageVideo").GetComponent<RawImage>();
         tryGetAnotherImage();
 
-        RectTransform rt = (RectTransform)transform;
-
         // The preview box is 640x480 divided by the app scale factor, so a factor of 2 gives a
         // 320x240 box.
         rawimage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 640f / Data.mApp.mScaleFactor);
@@ -92,7 +90,6 @@ public class ToolbarCameraScript : MonoBehaviour
                     timedtav = 0.9 * timedtav + 0.1 * dt;
                 }
                 timeLast = timeNow;
-                double fps = 1 / timedtav; // frames per sec
                 numframes++;
 
                 delay_sec = 0;

@@ -404,9 +404,6 @@ public class ToolbarNavScript : MonoBehaviour
         }
         else {
 
-            bool mouse_button0down = Input.GetMouseButtonDown(0);
-            bool mouse_button0up = Input.GetMouseButtonUp(0);
-
             if (Input.GetMouseButtonDown(1)) {
                 Debug.Log("PanelNavScript.Update m1 down");
                 mMouseButton1down = true;
