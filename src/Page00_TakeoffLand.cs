@@ -18,7 +18,7 @@ public class Page00_TakeoffLand : MonoBehaviour
 
     void Start()
     {
-        Debug.Log(string.Format("Page00_TakeoffLand.Start", new object[] { }));
+        Debug.Log("Page00_TakeoffLand.Start");
 
         LoadViewData();
 
@@ -37,7 +37,7 @@ public class Page00_TakeoffLand : MonoBehaviour
 
     void LoadViewData()
     {
-        Debug.Log(string.Format("Page00_TakeoffLand.LoadViewData", new object[] { }));
+        Debug.Log("Page00_TakeoffLand.LoadViewData");
     }
 
     void Button_Takeoff_OnClick()

@@ -64,7 +64,7 @@ public class Page01_DirectControl : MonoBehaviour
     void Start()
     {
 
-        Debug.Log(string.Format("{0}.Start", "Page01_DirectControl"));
+        Debug.Log("Page01_DirectControl.Start");
 
         mGameObject0L = GameObject.Find("Button0L");
         mGameObject0R = GameObject.Find("Button0R");
@@ -99,7 +99,7 @@ public class Page01_DirectControl : MonoBehaviour
     private void LoadViewData()
     {
 
-        Debug.Log(string.Format("{0}.LoadViewData", "Page01_DirectControl"));
+        Debug.Log("Page01_DirectControl.LoadViewData");
 
 
     }
@@ -130,7 +130,7 @@ public class Page01_DirectControl : MonoBehaviour
             if ((lTime - LastTime0L > STEP_REPEAT_SEC) || (isDown == false))
             {
 
-                Debug.Log(string.Format("{0}.Update mListener0L.mIsPressed", "Page01_DirectControl"));
+                Debug.Log("Page01_DirectControl.Update mListener0L.mIsPressed");
 
                 LastTime0L = lTime;
 
@@ -149,7 +149,7 @@ public class Page01_DirectControl : MonoBehaviour
             if ((lTime - LastTime0R > STEP_REPEAT_SEC) || (isDown == false))
             {
 
-                Debug.Log(string.Format("{0}.Update mListener0R.mIsPressed", "Page01_DirectControl"));
+                Debug.Log("Page01_DirectControl.Update mListener0R.mIsPressed");
 
                 LastTime0R = lTime;
 
@@ -167,7 +167,7 @@ public class Page01_DirectControl : MonoBehaviour
             if ((lTime - LastTime0U > STEP_REPEAT_SEC) || (isDown == false))
             {
 
-                Debug.Log(string.Format("{0}.Update mListener0U.mIsPressed", "Page01_DirectControl"));
+                Debug.Log("Page01_DirectControl.Update mListener0U.mIsPressed");
 
                 LastTime0U = lTime;
 
@@ -186,7 +186,7 @@ public class Page01_DirectControl : MonoBehaviour
             if ((lTime - LastTime0D > STEP_REPEAT_SEC) || (isDown == false))
             {
 
-                Debug.Log(string.Format("{0}.Update mListener0D.mIsPressed", "Page01_DirectControl"));
+                Debug.Log("Page01_DirectControl.Update mListener0D.mIsPressed");
 
                 LastTime0D = lTime;
 
@@ -204,7 +204,7 @@ public class Page01_DirectControl : MonoBehaviour
             if ((lTime - LastTime1L > STEP_REPEAT_SEC) || (isDown == false))
             {
 
-                Debug.Log(string.Format("{0}.Update mListener1L.mIsPressed", "Page01_DirectControl"));
+                Debug.Log("Page01_DirectControl.Update mListener1L.mIsPressed");
 
                 LastTime1L = lTime;
 
@@ -223,7 +223,7 @@ public class Page01_DirectControl : MonoBehaviour
             if ((lTime - LastTime1R > STEP_REPEAT_SEC) || (isDown == false))
             {
 
-                Debug.Log(string.Format("{0}.Update mListener1R.mIsPressed", "Page01_DirectControl"));
+                Debug.Log("Page01_DirectControl.Update mListener1R.mIsPressed");
 
                 LastTime1R = lTime;
 
@@ -241,7 +241,7 @@ public class Page01_DirectControl : MonoBehaviour
             if ((lTime - LastTime1U > STEP_REPEAT_SEC) || (isDown == false))
             {
 
-                Debug.Log(string.Format("{0}.Update mListener1U.mIsPressed", "Page01_DirectControl"));
+                Debug.Log("Page01_DirectControl.Update mListener1U.mIsPressed");
 
                 LastTime1U = lTime;
 
@@ -259,7 +259,7 @@ public class Page01_DirectControl : MonoBehaviour
             if ((lTime - LastTime1D > STEP_REPEAT_SEC) || (isDown == false))
             {
 
-                Debug.Log(string.Format("{0}.Update mListener1D.mIsPressed", "Page01_DirectControl"));
+                Debug.Log("Page01_DirectControl.Update mListener1D.mIsPressed");
 
                 LastTime1D = lTime;
 
@@ -277,7 +277,7 @@ public class Page01_DirectControl : MonoBehaviour
             if (isDown == true)
             {
 
-                Debug.Log(string.Format("{0}.Update UP", "Page01_DirectControl"));
+                Debug.Log("Page01_DirectControl.Update UP");
 
                 Data.mApp.mDeviceDrone.SendCommand(DeviceDrone.PC_COMMAND_GOTOREL, 0, 0, 0, 0, 0, 0, 0, 0);
                 Data.mApp.setStatus("Command sent", -10, 2f);
@@ -296,7 +296,7 @@ public class Page01_DirectControl : MonoBehaviour
     private void ButtonCOnClick()
     {
 
-        Debug.Log(string.Format("{0}.Button0C_OnClick", "Page01_DirectControl"));
+        Debug.Log("Page01_DirectControl.Button0C_OnClick");
 
         Data.mApp.mDeviceDrone.SendCommand(DeviceDrone.PC_COMMAND_GOTOREL, 0, 0, 0, 0, 0, 0, 0, 0);
         Data.mApp.setStatus("Command sent", -10, 2f);

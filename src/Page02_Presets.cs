@@ -22,7 +22,7 @@ public class Page02_Presets : MonoBehaviour
     
     void Start()
     {
-        Debug.Log( string.Format("{0}.Start", "Page02_Presets") );
+        Debug.Log("Page02_Presets.Start");
 
         // Text
         Text_NumPresets = GameObject.Find("LE_Text_Text_NumPresets/Text1").GetComponent<Text>();
@@ -38,7 +38,7 @@ public class Page02_Presets : MonoBehaviour
 
     private void LoadViewData()
     {
-        Debug.Log( string.Format("{0}.LoadValues", "Page02_Presets") );
+        Debug.Log("Page02_Presets.LoadValues");
 
         // The dropdown is filled once in Start, so presets added later do not appear until this
         // runs again.
@@ -98,7 +98,7 @@ public class Page02_Presets : MonoBehaviour
 
     private void Button_GotoPreset_OnClick()
     {
-        Debug.Log(string.Format("{0}.Button_GotoPanel_OnClick", "Page03_MapFrames"));
+        Debug.Log("Page03_MapFrames.Button_GotoPanel_OnClick");
 
         int lCurPreset = CurPreset();
 

@@ -29,7 +29,7 @@ public class Page03_MapFrames : MonoBehaviour
     void Start()
     {
 
-        Debug.Log(string.Format("{0}.Start", "Page03_MapFrames"));
+        Debug.Log("Page03_MapFrames.Start");
 
         Button_MapCreate = GameObject.Find("LE_Text_Button_MapCreate/Button").GetComponent<Button>();
         Button_MapCreate.onClick.AddListener(Button_MapCreate_OnClick);
@@ -152,7 +152,7 @@ public class Page03_MapFrames : MonoBehaviour
 
     private void Button_MapCreate_OnClick()
     {
-        Debug.Log(string.Format("{0}.Button_MapCreate_OnClick", "Page03_MapFrames"));
+        Debug.Log("Page03_MapFrames.Button_MapCreate_OnClick");
 
         // Starts building the map; this overload takes three values after the command code.
         Data.mApp.mDeviceDrone.SendCommand(DeviceDrone.PC_COMMAND_MAP, 0, 0, 0);
@@ -162,7 +162,7 @@ public class Page03_MapFrames : MonoBehaviour
 
     private void Button_plus_OnClick()
     {
-        Debug.Log(string.Format("{0}.Button_plus_OnClick", "Page03_MapFrames"));
+        Debug.Log("Page03_MapFrames.Button_plus_OnClick");
 
         CurPanel_pp();
 
@@ -172,7 +172,7 @@ public class Page03_MapFrames : MonoBehaviour
 
     private void Button_minus_OnClick()
     {
-        Debug.Log(string.Format("{0}.Button_minus_OnClick", "Page03_MapFrames"));
+        Debug.Log("Page03_MapFrames.Button_minus_OnClick");
 
         CurPanel_mm();
 
@@ -181,7 +181,7 @@ public class Page03_MapFrames : MonoBehaviour
     }
     private void Button_GotoPanel_OnClick()
     {
-        Debug.Log(string.Format("{0}.Button_GotoPanel_OnClick", "Page03_MapFrames"));
+        Debug.Log("Page03_MapFrames.Button_GotoPanel_OnClick");
 
         int lCurPanel = CurPanel();
 
@@ -200,7 +200,7 @@ public class Page03_MapFrames : MonoBehaviour
 
     private void Button_GotoPanel_Prev_OnClick()
     {
-        Debug.Log(string.Format("{0}.Button_GotoPanel_Prev_OnClick", "Page03_MapFrames"));
+        Debug.Log("Page03_MapFrames.Button_GotoPanel_Prev_OnClick");
 
         // At frame 0 the index stays at 0, and frame 0 is sent again.
         int lCurPanel = CurPanel_mm();
@@ -219,7 +219,7 @@ public class Page03_MapFrames : MonoBehaviour
 
     private void Button_GotoPanel_Next_OnClick()
     {
-        Debug.Log(string.Format("{0}.Button_GotoPanel_Next_OnClick", "Page03_MapFrames"));
+        Debug.Log("Page03_MapFrames.Button_GotoPanel_Next_OnClick");
 
         // At the last frame the index stays the same, and that frame is sent again.
         int lCurPanel = CurPanel_pp();
@@ -238,7 +238,7 @@ public class Page03_MapFrames : MonoBehaviour
 
     private void Button_GotoPanel_All_OnClick()
     {
-        Debug.Log(string.Format("{0}.Button_GotoPanel_All_OnClick", "Page03_MapFrames"));
+        Debug.Log("Page03_MapFrames.Button_GotoPanel_All_OnClick");
 
     }
 

@@ -34,7 +34,7 @@ public class Page04_Status : MonoBehaviour
     void Start()
     {
         
-        Debug.Log(string.Format("{0}.Start", "Page04_Status"));
+        Debug.Log("Page04_Status.Start");
 
         // Starting from the current time delays the first refresh by a full interval, so the texts
         // keep their scene values for about 5 s.
@@ -53,7 +53,7 @@ public class Page04_Status : MonoBehaviour
     private void LoadViewData()
     {
 
-        Debug.Log(string.Format("{0}.LoadViewData", "Page04_Status"));
+        Debug.Log("Page04_Status.LoadViewData");
 
     }
 

@@ -27,7 +27,7 @@ public class Page05_Connection : MonoBehaviour
     void Start()
     {
 
-        Debug.Log(string.Format("{0}.Start", "Page05_Connection"));
+        Debug.Log("Page05_Connection.Start");
 
         LastUpdate = MyUtils.timestamp;
 

@@ -17,7 +17,7 @@ public class Page06_Settings : MonoBehaviour
     void Start()
     {
 
-        Debug.Log(string.Format("{0}.Start", "Page06_Settings"));
+        Debug.Log("Page06_Settings.Start");
 
         Inputfield_BroadcastIP = GameObject.Find("LE_Text_Inputfield_BroadcastIP/InputField2").GetComponent<InputField>();
         Inputfield_BroadcastPort = GameObject.Find("LE_Text_Inputfield_BroadcastPort/InputField2").GetComponent<InputField>();
@@ -75,7 +75,7 @@ public class Page06_Settings : MonoBehaviour
     /// </summary>
     private void LoadViewData()
     {
-        Debug.Log(string.Format("{0}.LoadViewData", "Page07_Settings"));
+        Debug.Log("Page07_Settings.LoadViewData");
 
         // init
         Inputfield_BroadcastIP.text = Data.mApp.mOptions.pref_network_broadcastIP;

@@ -27,7 +27,7 @@ public class ToolbarCameraScript : MonoBehaviour
     {
         Canvas.ForceUpdateCanvases();
 
-        Debug.Log(String.Format("ToolbarCameraScript.Start"));
+        Debug.Log("ToolbarCameraScript.Start");
 
         ButtonStartStop = GameObject.Find("ButtonStartStop").GetComponent<Button>();
         ButtonStartStop_Text = GameObject.Find("ButtonStartStop/Text").GetComponent<Text>();
@@ -48,7 +48,7 @@ public class ToolbarCameraScript : MonoBehaviour
 
     private void LoadViewData()
     {
-        Debug.Log(String.Format("ToolbarCameraScript.LoadViewData"));
+        Debug.Log("ToolbarCameraScript.LoadViewData");
     }
 
     private void tryGetAnotherImage()

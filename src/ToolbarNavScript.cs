@@ -54,7 +54,7 @@ public class ToolbarNavScript : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        Debug.Log(String.Format("PanelNavScript.Start"));
+        Debug.Log("PanelNavScript.Start");
 
         // Each button is optional, so a button missing from the scene just gets no handler.
         GameObject go = GameObject.Find("Button_Plus");
@@ -107,7 +107,7 @@ public class ToolbarNavScript : MonoBehaviour
 
     private void LoadViewData()
     {
-        Debug.Log(String.Format("PanelNavScript.LoadViewData"));
+        Debug.Log("PanelNavScript.LoadViewData");
     }
 
     private void CameraSetPreset(int aPosIndex)
