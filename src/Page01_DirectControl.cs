@@ -296,7 +296,7 @@ public class Page01_DirectControl : MonoBehaviour
     private void ButtonCOnClick()
     {
 
-        Debug.Log("Page01_DirectControl.Button0C_OnClick");
+        Debug.Log("Page01_DirectControl.ButtonCOnClick");
 
         Data.mApp.mDeviceDrone.SendCommand(DeviceDrone.PC_COMMAND_GOTOREL, 0, 0, 0, 0, 0, 0, 0, 0);
         Data.mApp.setStatus("Command sent", -10, 2f);

@@ -38,7 +38,7 @@ public class Page02_Presets : MonoBehaviour
 
     private void LoadViewData()
     {
-        Debug.Log("Page02_Presets.LoadValues");
+        Debug.Log("Page02_Presets.LoadViewData");
 
         // The dropdown is filled once in Start, so presets added later do not appear until this
         // runs again.
@@ -98,7 +98,7 @@ public class Page02_Presets : MonoBehaviour
 
     private void Button_GotoPreset_OnClick()
     {
-        Debug.Log("Page03_MapFrames.Button_GotoPanel_OnClick");
+        Debug.Log("Page02_Presets.Button_GotoPreset_OnClick");
 
         int lCurPreset = CurPreset();
 

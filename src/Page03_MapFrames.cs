@@ -89,7 +89,7 @@ public class Page03_MapFrames : MonoBehaviour
             lCurPanel = lCurPanel + 1;
             InputField_Panel.text = string.Format("{0}", lCurPanel);
 
-            Debug.Log("Page03_MapFrames.frame_pp current frame=" + lCurPanel);
+            Debug.Log("Page03_MapFrames.CurPanel_pp current frame=" + lCurPanel);
         }
         return lCurPanel;
 
@@ -105,7 +105,7 @@ public class Page03_MapFrames : MonoBehaviour
             lCurPanel = lCurPanel -1 ;
             InputField_Panel.text = string.Format("{0}", lCurPanel);
 
-            Debug.Log("Page03_MapFrames.frame_mm current frame=" + lCurPanel);
+            Debug.Log("Page03_MapFrames.CurPanel_mm current frame=" + lCurPanel);
         }
         return lCurPanel;
 

@@ -75,7 +75,7 @@ public class Page06_Settings : MonoBehaviour
     /// </summary>
     private void LoadViewData()
     {
-        Debug.Log("Page07_Settings.LoadViewData");
+        Debug.Log("Page06_Settings.LoadViewData");
 
         // init
         Inputfield_BroadcastIP.text = Data.mApp.mOptions.pref_network_broadcastIP;

@@ -54,7 +54,7 @@ public class ToolbarNavScript : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        Debug.Log("PanelNavScript.Start");
+        Debug.Log("ToolbarNavScript.Start");
 
         // Each button is optional, so a button missing from the scene just gets no handler.
         GameObject go = GameObject.Find("Button_Plus");
@@ -107,23 +107,23 @@ public class ToolbarNavScript : MonoBehaviour
 
     private void LoadViewData()
     {
-        Debug.Log("PanelNavScript.LoadViewData");
+        Debug.Log("ToolbarNavScript.LoadViewData");
     }
 
     private void CameraSetPreset(int aPosIndex)
     {
-        Debug.Log("PanelNavScript.CameraArrange " + aPosIndex);
+        Debug.Log("ToolbarNavScript.CameraSetPreset " + aPosIndex);
 
         camera_pose_index = aPosIndex;
         // Out-of-range indices become -1. Going past the last preset wraps to the default camera,
         // which makes Center cycle from default through every preset and back.
         if (camera_pose_index < -1) {
             camera_pose_index = -1;
-            Debug.Log("PanelNavScript.CameraArrange ERROR: pose index set to " + camera_pose_index);
+            Debug.Log("ToolbarNavScript.CameraSetPreset ERROR: pose index set to " + camera_pose_index);
         }
         if (camera_pose_index >= Data.mApp.mMap.mPresets.Count) {
             camera_pose_index = -1;
-            Debug.Log("PanelNavScript.CameraArrange pose index set to " + camera_pose_index);
+            Debug.Log("ToolbarNavScript.CameraSetPreset pose index set to " + camera_pose_index);
         }
 
         if (camera_pose_index == -1) {
@@ -146,7 +146,7 @@ public class ToolbarNavScript : MonoBehaviour
 
     private void Button_Plus_OnClick()
     {
-        Debug.Log("PanelNavScript.Button_Plus_OnClick");
+        Debug.Log("ToolbarNavScript.Button_Plus_OnClick");
 
         // Navigation is ignored while a modal dialog is open. Every input handler below does the
         // same check.
@@ -166,7 +166,7 @@ public class ToolbarNavScript : MonoBehaviour
 
     private void Button_Minus_OnClick()
     {
-        Debug.Log("PanelNavScript.Button_Minus_OnClick");
+        Debug.Log("ToolbarNavScript.Button_Minus_OnClick");
 
         if (Data.mApp.mCurrentModalDialog != null) {
             return;
@@ -184,7 +184,7 @@ public class ToolbarNavScript : MonoBehaviour
 
     private void Button_Up_OnClick()
     {
-        Debug.Log("PanelNavScript.Button_Up_OnClick");
+        Debug.Log("ToolbarNavScript.Button_Up_OnClick");
 
         if (Data.mApp.mCurrentModalDialog != null) {
             return;
@@ -202,7 +202,7 @@ public class ToolbarNavScript : MonoBehaviour
 
     private void Button_Down_OnClick()
     {
-        Debug.Log("PanelNavScript.Button_Down_OnClick");
+        Debug.Log("ToolbarNavScript.Button_Down_OnClick");
 
         if (Data.mApp.mCurrentModalDialog != null) {
             return;
@@ -220,7 +220,7 @@ public class ToolbarNavScript : MonoBehaviour
 
     private void Button_Left_OnClick()
     {
-        Debug.Log("PanelNavScript.Button_Left_OnClick");
+        Debug.Log("ToolbarNavScript.Button_Left_OnClick");
 
         if (Data.mApp.mCurrentModalDialog != null) {
             return;
@@ -238,7 +238,7 @@ public class ToolbarNavScript : MonoBehaviour
 
     private void Button_Right_OnClick()
     {
-        Debug.Log("PanelNavScript.Button_Right_OnClick");
+        Debug.Log("ToolbarNavScript.Button_Right_OnClick");
 
         if (Data.mApp.mCurrentModalDialog != null) {
             return;
@@ -256,7 +256,7 @@ public class ToolbarNavScript : MonoBehaviour
 
     private void Button_Center_OnClick()
     {
-        Debug.Log("PanelNavScript.Button_Center_OnClick");
+        Debug.Log("ToolbarNavScript.Button_Center_OnClick");
 
         if (Data.mApp.mCurrentModalDialog != null) {
             return;
@@ -267,7 +267,7 @@ public class ToolbarNavScript : MonoBehaviour
 
     void OnMouseDown()
     {
-        Debug.Log("PanelNavScript.OnMouseDown ");
+        Debug.Log("ToolbarNavScript.OnMouseDown ");
 
         if (Data.mApp.mCurrentModalDialog != null) {
             return;
@@ -297,7 +297,7 @@ public class ToolbarNavScript : MonoBehaviour
             if (Input.touchCount == 1) {
                 mTouchDetected = true;
                 if (Input.touches[0].phase == TouchPhase.Began) {
-                    Debug.Log("PanelNavScript.Update t0 down");
+                    Debug.Log("ToolbarNavScript.Update t0 down");
                     mTouchesDown = 1;
                     // Saves the screen position and camera pose at touch-down, because the
                     // one-finger rotate is measured against this snapshot and not against the
@@ -310,7 +310,7 @@ public class ToolbarNavScript : MonoBehaviour
                         out t0Down_HitRayDistance);
                 }
                 if (Input.touches[0].phase == TouchPhase.Ended) {
-                    Debug.Log("PanelNavScript.Update t0 up");
+                    Debug.Log("ToolbarNavScript.Update t0 up");
                     mTouchesDown = 0;
                 }
             }
@@ -320,7 +320,7 @@ public class ToolbarNavScript : MonoBehaviour
                 // When a second finger goes down, the snapshots for both fingers and their
                 // midpoint are taken again, so the gesture restarts from the current pose.
                 if (Input.touches[1].phase == TouchPhase.Began) {
-                    Debug.Log("PanelNavScript.Update t1 down");
+                    Debug.Log("ToolbarNavScript.Update t1 down");
                     mTouchesDown = 2;
                     set_Down(Input.touches[0].position,
                         out t0Down_ScreenPos,
@@ -342,7 +342,7 @@ public class ToolbarNavScript : MonoBehaviour
                         out tcDown_HitRayDistance);
                 }
                 if (Input.touches[1].phase == TouchPhase.Ended) {
-                    Debug.Log("PanelNavScript.Update t1 up");
+                    Debug.Log("ToolbarNavScript.Update t1 up");
                     mTouchesDown = 0;
                 }
             }
@@ -405,7 +405,7 @@ public class ToolbarNavScript : MonoBehaviour
         else {
 
             if (Input.GetMouseButtonDown(1)) {
-                Debug.Log("PanelNavScript.Update m1 down");
+                Debug.Log("ToolbarNavScript.Update m1 down");
                 mMouseButton1down = true;
                 set_Down(Input.mousePosition,
                     out m1Down_ScreenPos,
@@ -415,12 +415,12 @@ public class ToolbarNavScript : MonoBehaviour
                     out m1Down_HitRayDistance);
             }
             if (Input.GetMouseButtonUp(1)) {
-                Debug.Log("PanelNavScript.Update m1 up");
+                Debug.Log("ToolbarNavScript.Update m1 up");
                 mMouseButton1down = false;
             }
 
             if (Input.GetMouseButtonDown(2)) {
-                Debug.Log("PanelNavScript.Update m2 down");
+                Debug.Log("ToolbarNavScript.Update m2 down");
                 mMouseButton2down = true;
                 set_Down(Input.mousePosition,
                     out m2Down_ScreenPos,
@@ -430,7 +430,7 @@ public class ToolbarNavScript : MonoBehaviour
                     out m2Down_HitRayDistance);
             }
             if (Input.GetMouseButtonUp(2)) {
-                Debug.Log("PanelNavScript.Update m2 up");
+                Debug.Log("ToolbarNavScript.Update m2 up");
                 mMouseButton2down = false;
             }
 
