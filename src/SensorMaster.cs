@@ -74,19 +74,19 @@ public class SensorMaster
 
     public void check_connected(double aNow, ref int aItersOK, ref double aLastTime, ref double aDt)
     {
-        double mTimeOut = aNow - aLastTime;
-        if (mTimeOut > aDt + 1.0)
-            aDt = mTimeOut;
-        if (mTimeOut <= DATAMAXUPDATE_SEC)
+        double lTimeOut = aNow - aLastTime;
+        if (lTimeOut > aDt + 1.0)
+            aDt = lTimeOut;
+        if (lTimeOut <= DATAMAXUPDATE_SEC)
         {
             if (aItersOK <= 0)
             {
                 aItersOK = 0;
-                aDt = mTimeOut;
+                aDt = lTimeOut;
             }
             aItersOK = aItersOK + 1;
         }
-        if (mTimeOut > DATAMAXUPDATE_SEC)
+        if (lTimeOut > DATAMAXUPDATE_SEC)
         {
             if (aItersOK > 0)
             {

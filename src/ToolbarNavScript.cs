@@ -385,8 +385,8 @@ public class ToolbarNavScript : MonoBehaviour
                 float dthetaY = (touchZero.deltaPosition[1] / Camera.main.pixelHeight) * Camera.main.fieldOfView;
                 // 57.2957795 converts radians to degrees. The roll applied is the angle of the old
                 // finger vector minus the angle of the new one.
-                float curTheta = 57.2957795f * Mathf.Atan2(oldVec.y, oldVec.x);
-                float prevTheta = 57.2957795f * Mathf.Atan2(currVec.y, currVec.x);
+                float prevTheta = 57.2957795f * Mathf.Atan2(oldVec.y, oldVec.x);
+                float curTheta = 57.2957795f * Mathf.Atan2(currVec.y, currVec.x);
 
                 // Translate
                 Camera.main.transform.Translate(
@@ -395,7 +395,7 @@ public class ToolbarNavScript : MonoBehaviour
                     (currTouchDeltaMag - prevTouchDeltaMag) / 50);
 
                 // ROLL
-                Camera.main.transform.Rotate(0, 0, (curTheta - prevTheta));
+                Camera.main.transform.Rotate(0, 0, (prevTheta - curTheta));
 
                 // Returning here skips mouse handling in the same frame.
                 return;
