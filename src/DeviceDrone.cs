@@ -293,7 +293,6 @@ public class DeviceDrone
 			client.EnableBroadcast = true;
 			IPEndPoint ip = new IPEndPoint(IPAddress.Parse(mApp.mOptions.pref_network_broadcastIP), mApp.mOptions.pref_network_broadcastPort); // endpoint where server is listening
 			client.Send(data, data.Length, ip);
-			client.Close();
 		}
 	}
 
@@ -328,7 +327,6 @@ public class DeviceDrone
 			client.EnableBroadcast = true;
 			IPEndPoint ip = new IPEndPoint(IPAddress.Parse(mApp.mOptions.pref_network_broadcastIP), mApp.mOptions.pref_network_broadcastPort); // endpoint where server is listening
 			client.Send(data, data.Length, ip);
-			client.Close();
 		}
 	}
 }
